@@ -251,6 +251,8 @@ public class GameController : MonoBehaviour
 
 		currentRoom.GetComponent<Room>().flipped = Persistent.instance.currentRoomIsFlipped;
 		currentRoom.GetComponent<Room>().hard = Persistent.instance.currentRoomIsHard;
+		// Neighbours come at step 45 as for every room entered; 43 reaches it on the second fixed step, once the character has started.
+		changingRoomTimer = 43;
 
 		// Any room other than the start room means a continued run, which resumes paused behind a
 		// 3-second countdown.

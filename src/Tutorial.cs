@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class Tutorial : MonoBehaviour {
+
+	public void hide() {
+		gameObject.SetActive(false);
+	}
+}
