@@ -108,7 +108,7 @@ namespace UnityEngine
 	{
 		static Dictionary<string, int> values;
 
-		static string file => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "platform_game", "playerprefs.txt");
+		static string file => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "platform_game", "playerprefs.txt");
 
 		static Dictionary<string, int> prefs()
 		{
