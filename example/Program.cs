@@ -108,6 +108,10 @@ public static class Program {
 	}
 
 	static string exit(string side) {
+		// Walking to an exit takes longer than the neighbours take to build.
+		while (GameScene.controller.roomCreations.Count > 0) {
+			PlayerLoop.frame();
+		}
 		Room r = room();
 		foreach (RoomData.PossibleExits e in r.roomData.exits) {
 			RoomData.PossibleExits shown = r.flipped ? RoomData.getFlippedX(e) : e;

@@ -8,10 +8,7 @@ namespace UnityEngine
 {
 	public class Texture2D : Object
 	{
-		public int width { get; }
-		public int height { get; }
-
-		public Texture2D(int width, int height) { this.width = width; this.height = height; }
+		public Texture2D(int width, int height) { }
 	}
 
 	public struct Rect
@@ -37,7 +34,6 @@ namespace UnityEngine
 
 	public abstract class Renderer : Component
 	{
-		public bool enabled = true;
 		public abstract Bounds bounds { get; }
 	}
 

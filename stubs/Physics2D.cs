@@ -28,15 +28,12 @@ namespace UnityEngine
 	{
 		public GameObject gameObject => collider.go;
 		public Collider2D collider { get; internal set; }
-		public Transform transform => collider.transform;
 	}
 
 	public struct RaycastHit2D
 	{
 		public Collider2D collider { get; internal set; }
 		public float distance { get; internal set; }
-		public Vector2 point { get; internal set; }
-		public Transform transform => collider?.transform;
 
 		public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
 	}
@@ -72,7 +69,7 @@ namespace UnityEngine
 				float t0 = 0, t1 = distance;
 				if (slab(origin.x, d.x, min.x, max.x, ref t0, ref t1) && slab(origin.y, d.y, min.y, max.y, ref t0, ref t1)
 					&& (hit.collider is null || t0 < hit.distance))
-					hit = new RaycastHit2D { collider = b, distance = t0, point = origin + d * t0 };
+					hit = new RaycastHit2D { collider = b, distance = t0 };
 			}
 			return hit;
 		}

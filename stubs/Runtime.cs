@@ -103,7 +103,7 @@ namespace UnityEngine
 		public static int height => 960;
 	}
 
-	public enum KeyCode { Escape, Space, Return, LeftArrow, RightArrow, UpArrow, DownArrow }
+	public enum KeyCode { Escape }
 
 	public static class Input
 	{

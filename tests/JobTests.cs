@@ -49,7 +49,6 @@ public class JobTests {
 	[Fact]
 	public void leavingRightDownAndLeftChangesRoomAndTheCeilingHolds() {
 		Run.start(("room layouts completed", 24));
-		Run.frames(50);
 		Social.reports.Clear();
 		Run.cmd("exit", "right");
 		Assert.Equal(1, Persistent.instance.score);
