@@ -23,10 +23,7 @@ public static class Program {
 		}
 		int i = 0;
 		while (i < words.Count) {
-			int used = 1 + Math.Min(arity(words[i]), words.Count - i - 1);
-			if (words[i] == "exit" && i + 1 < words.Count && (words[i + 1] == "right" || words[i + 1] == "left" || words[i + 1] == "down")) {
-				used = 2;
-			}
+			int used = 1 + Math.Min(arity(words, i), words.Count - i - 1);
 			Console.WriteLine(run(words.GetRange(i, used).ToArray()));
 			i += used;
 		}
@@ -56,10 +53,14 @@ public static class Program {
 		return words;
 	}
 
-	static int arity(string command) {
-		switch (command) {
+	/// <summary>
+	/// How many words follow the command at i; exit takes a side only when one is given.
+	/// </summary>
+	static int arity(List<string> words, int i) {
+		switch (words[i]) {
 			case "frames": case "touch": case "powerup": return 1;
 			case "pref": return 2;
+			case "exit": return i + 1 < words.Count && (words[i + 1] == "right" || words[i + 1] == "left" || words[i + 1] == "down") ? 1 : 0;
 			default: return 0;
 		}
 	}
