@@ -321,6 +321,13 @@ public class JobTests {
 		Run.cmd("exit");
 		Assert.Equal(0, Persistent.instance.score);
 		Assert.Equal("start_dressed", Run.room.roomData.roomName);
+		// Mirrored, it casts where its beam is drawn, away from the wall it stands on.
+		Run.resume(Persistent.instance.sideTopRooms[0], true);
+		Run.frames(40);
+		wall = Run.pieces<WallLaser>()[0];
+		Assert.Equal(2.875f, wall.laser.transform.localScale.x, 3);
+		Run.cmd("touch", "laser");
+		Assert.True(Run.character.isDead());
 	}
 
 	[Fact]
@@ -372,9 +379,11 @@ public class JobTests {
 		Assert.Equal(InGamePopup.PANEL_IDS.NO_POPUP, GameScene.popup.getCurrentPanelId());
 		Assert.False(store.gameObject.activeSelf || Run.game.darkBackground.activeSelf);
 
+		string tier1 = StorePanel.tierQuantities.First(q => q.Value == 250).Key;
+		string tier3 = StorePanel.tierQuantities.First(q => q.Value == 5000).Key;
 		Run.start();
-		StorePanel.tierPrices["com.ralnozo.platformpanic.buycoins1"] = "$1";
-		StorePanel.tierPrices["com.ralnozo.platformpanic.buycoins3"] = "$19,999.99";
+		StorePanel.tierPrices[tier1] = "$1";
+		StorePanel.tierPrices[tier3] = "$19,999.99";
 		Run.cmd("store");
 		store = GameScene.store;
 		Assert.False(store.greyButton1.activeSelf);
@@ -382,7 +391,7 @@ public class JobTests {
 		Assert.Equal(1, store.textPrice1.transform.localScale.x);
 		Assert.Equal(0.8f * 64 / 120, store.textPrice3.transform.localScale.x, 3);
 		Run.cmd("tier1");
-		Assert.Equal(new[] {"com.ralnozo.platformpanic.buycoins1"}, GameServices.purchaseRequests);
+		Assert.Equal(new[] {tier1}, GameServices.purchaseRequests);
 		Assert.Equal(0, GameController.totalCoins);
 	}
 
