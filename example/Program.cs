@@ -151,8 +151,7 @@ public static class Program {
 		else if (what == "laser") {
 			Laser l = piece<Laser>();
 			p = l;
-			float mirror = l && l.transform.parent.localScale.x < 0 ? -1 : 1;
-			at = l ? l.transform.position + new Vector3(mirror * Mathf.Cos(l.rotation * Mathf.Deg2Rad), Mathf.Sin(l.rotation * Mathf.Deg2Rad), 0) * 0.3f : at;
+			at = l ? l.transform.position + new Vector3(Mathf.Cos(l.rotation * Mathf.Deg2Rad), Mathf.Sin(l.rotation * Mathf.Deg2Rad), 0) * 0.3f : at;
 		}
 		else if (what == "bullet") {
 			if (!piece<CannonTile>()) {

@@ -18,7 +18,7 @@ public class CloudPlatform : MonoBehaviour {
 	}
 	
 	void FixedUpdate () {
-		// Read before the null check, so a missing character fails at the position test below.
+		// With no character the platform is not solid.
 		Character c = GameController.instance.character;
 		if (GameController.instance.character != null) {
 			SpriteRenderer sr = GameController.instance.character.GetComponent<Renderer>() as SpriteRenderer;
@@ -27,7 +27,7 @@ public class CloudPlatform : MonoBehaviour {
 
 		// Solid only while the character's position is more than a third of its sprite height
 		// above the platform and it is not rising faster than 0.05, so jumps pass up through it.
-		if (collider.transform.position.y < c.transform.position.y - se) {
+		if (c != null && collider.transform.position.y < c.transform.position.y - se) {
 			if (c.GetComponent<Rigidbody2D>().velocity.y <= 0.05f) {
 				collider.enabled = true;
 			}

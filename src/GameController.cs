@@ -866,7 +866,7 @@ public class GameController : MonoBehaviour
 			}
 		}
 
-		GameObject go = new GameObject();
+		GameObject go = null;
 		// The room origin is its top-left corner: the current room at (0,0) is centred by a camera
 		// at (roomXOffset, -roomYOffset). Right rooms start at the current right edge, left rooms
 		// one room width (2 * roomXOffset) left of the current left edge, and bottom rooms at the

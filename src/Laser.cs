@@ -15,10 +15,6 @@ public class Laser : MonoBehaviour {
 	void FixedUpdate () {
 		length += 0.1f;
 		Vector2 dir = new Vector2(Mathf.Cos(rotation * Mathf.Deg2Rad), Mathf.Sin(rotation * Mathf.Deg2Rad));
-		// Casts where the beam is drawn: a mirrored parent draws it mirrored along x.
-		if (transform.parent && transform.parent.localScale.x < 0) {
-			dir.x = -dir.x;
-		}
 		RaycastHit2D hit = Physics2D.Raycast(transform.position, dir, length);
 		if (hit) {
 			length = hit.distance;

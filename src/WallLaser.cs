@@ -30,7 +30,7 @@ public class WallLaser : EntityOnPath
         }
 
         Laser laserScript = laser.GetComponent<Laser>();
-        laserScript.setRotation(r);
+        laserScript.setRotation((int)rotation);
 
         if (variant == 2)
         {

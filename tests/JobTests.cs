@@ -255,6 +255,11 @@ public class JobTests {
 		Run.character.transform.position = cloud.transform.position - new Vector3(0, 0.5f, 0);
 		Run.frames(1);
 		Assert.False(box.enabled);
+		// With the character gone, a step still runs.
+		Run.character.transform.position = cloud.transform.position + new Vector3(0, 0.5f, 0);
+		Object.Destroy(Run.character.gameObject);
+		Run.frames(1);
+		Assert.False(box.enabled);
 	}
 
 	static SquashBlock mover(List<Vector2> points, bool flipped) {
