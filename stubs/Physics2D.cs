@@ -54,7 +54,7 @@ namespace UnityEngine
 		{
 			var list = new List<BoxCollider2D>();
 			foreach (var c in PlayerLoop.components)
-				if (c is BoxCollider2D b && !b.dead && b.enabled && b.go.activeInHierarchy) list.Add(b);
+				if (c is BoxCollider2D b && PlayerLoop.live(b)) list.Add(b);
 			return list;
 		}
 

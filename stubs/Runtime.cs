@@ -39,7 +39,7 @@ namespace UnityEngine
 			invoke(m, c, m is null || m.GetParameters().Length == 0 ? null : new[] { value });
 		}
 
-		static bool live(MonoBehaviour b) => !b.dead && b.enabled && b.go.activeInHierarchy;
+		internal static bool live(Behaviour b) => !b.dead && b.enabled && b.go.activeInHierarchy;
 
 		static void start()
 		{
@@ -124,7 +124,7 @@ namespace UnityEngine
 			get
 			{
 				foreach (var c in PlayerLoop.components)
-					if (c is Camera cam && !cam.dead && cam.enabled && cam.go.activeInHierarchy) return cam;
+					if (c is Camera cam && PlayerLoop.live(cam)) return cam;
 				return null;
 			}
 		}
