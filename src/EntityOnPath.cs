@@ -6,7 +6,7 @@ public class EntityOnPath : MonoBehaviour {
 	public enum DIRECTIONS {UP, DOWN, LEFT, RIGHT};
 
 	protected bool loop;
-	protected RoomData q;
+	protected RoomData roomData;
 	protected List<Vector2> pathPoints = new List<Vector2>();
 
 	protected float xPos, yPos;
@@ -26,7 +26,7 @@ public class EntityOnPath : MonoBehaviour {
 	}
 
 	public void setup(RoomData data, List<Vector2> points, bool flippedX) {
-		q = data;
+		roomData = data;
 		flipped = flippedX;
 
 		// create path and flip if necessary

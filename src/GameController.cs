@@ -101,7 +101,7 @@ public class GameController : MonoBehaviour
 	List<OrderedRoomInfo> topRoomsOrdered = new List<OrderedRoomInfo>();
 	int currentTheme = 1;
 
-	int cointTimer = 0;
+	int coinTimer = 0;
 	int coinCounterStep = 0;
 	int displayedCoins = 0;
 
@@ -439,7 +439,7 @@ public class GameController : MonoBehaviour
 			}
 		}
 
-		cointTimer++;
+		coinTimer++;
 
 		// Gains snap straight to the total; only spending is animated.
 		if (totalCoins > displayedCoins)
@@ -452,7 +452,7 @@ public class GameController : MonoBehaviour
 		{
 			SpriteRenderer csRenderer = coinSymbol.GetComponent<Renderer>() as SpriteRenderer;
 			coinText.setValue(displayedCoins);
-			csRenderer.sprite = coinSprites[(cointTimer / 2) % 8];
+			csRenderer.sprite = coinSprites[(coinTimer / 2) % 8];
 
 			// A decrease counts down in about 20 steps, one every 5 frames: 1000 coins gives a
 			// step of 50, and under 20 coins a step of 1.
@@ -462,7 +462,7 @@ public class GameController : MonoBehaviour
 				if (coinCounterStep < 1) coinCounterStep = 1;
 			}
 
-			if (cointTimer % 5 == 0)
+			if (coinTimer % 5 == 0)
 			{
 				displayedCoins -= coinCounterStep;
 				if (displayedCoins <= totalCoins)

@@ -251,19 +251,19 @@ public class RoomData {
 	void readLayerXml(string layerXml, Tile[,] tileGrid) {
 		int x = 0;
 		int y = 0;
-		string[] layerXmlArray = new string[1]{","};
-		string[] strArray = layerXml.Split(layerXmlArray,StringSplitOptions.None);
+		string[] tokenSeparator = new string[1]{","};
+		string[] strArray = layerXml.Split(tokenSeparator,StringSplitOptions.None);
 		for(int i=0;i<strArray.Length;i++) {
-			string[] lineArray = new string[1]{":"};
-			string[] rotationArray = strArray[i].Split(lineArray,StringSplitOptions.None);
+			string[] countSeparator = new string[1]{":"};
+			string[] nameAndCount = strArray[i].Split(countSeparator,StringSplitOptions.None);
 			int repetition = 0;
-			if(rotationArray.Length > 1) {
-				repetition = int.Parse(rotationArray[1]);
+			if(nameAndCount.Length > 1) {
+				repetition = int.Parse(nameAndCount[1]);
 			}
 			else {
 				repetition = 1;
 			}
-			string surfaceName = rotationArray[0];
+			string surfaceName = nameAndCount[0];
 			int rotation = 0;
 
 			bool flippedX = false;
@@ -444,8 +444,8 @@ public class RoomData {
 		rc.hard = h;
 		rc.timer = 0;
 
-		GameObject newRoomGo = GameController.instance.getTilePrefab("room");
-		GameObject newRoomGO = (GameObject)GameObject.Instantiate (newRoomGo, new Vector3 (x,y,0), Quaternion.identity);
+		GameObject roomPrefab = GameController.instance.getTilePrefab("room");
+		GameObject newRoomGO = (GameObject)GameObject.Instantiate (roomPrefab, new Vector3 (x,y,0), Quaternion.identity);
 		Room newRoomRoom = newRoomGO.GetComponent<Room>();
 		newRoomRoom.roomData = this;
 

@@ -19,7 +19,7 @@ public class RotatingLaser : MonoBehaviour {
 	private int activeTimer = 0;
 
 	private bool clockwise = true;
-	private bool go = true;
+	private bool outbound = true;
 
 	// Use this for initialization
 	void Start () {
@@ -132,13 +132,13 @@ public class RotatingLaser : MonoBehaviour {
 			if(limitTimer >= 180) {
 				clockwise = !clockwise;
 				limitTimer = 0;
-				if(go == true) {
+				if(outbound == true) {
 					rotation = rotationLimit;
 				}	
 				else {
 					rotation = rotationStart;
 				}
-				go = !go;
+				outbound = !outbound;
 			}
 		}
 	}

@@ -63,13 +63,13 @@ public class StorePanel : MonoBehaviour {
     }
 
     if (textPrice1.getTotalSize() > 0.8f * GameController.pixelsPerUnit) {
-      textPrice1.setScale2(0.8f * GameController.pixelsPerUnit / textPrice1.getTotalSize());
+      textPrice1.setFitScale(0.8f * GameController.pixelsPerUnit / textPrice1.getTotalSize());
     }
     if (textPrice2.getTotalSize() > 0.8f * GameController.pixelsPerUnit) {
-      textPrice2.setScale2(0.8f * GameController.pixelsPerUnit / textPrice2.getTotalSize());
+      textPrice2.setFitScale(0.8f * GameController.pixelsPerUnit / textPrice2.getTotalSize());
     }
     if (textPrice3.getTotalSize() > 0.8f * GameController.pixelsPerUnit) {
-      textPrice3.setScale2(0.8f * GameController.pixelsPerUnit / textPrice3.getTotalSize());
+      textPrice3.setFitScale(0.8f * GameController.pixelsPerUnit / textPrice3.getTotalSize());
     }
 
     textQuantity1.setStringValue(tierQuantities["com.ralnozo.platformpanic.buycoins1"].ToString());

@@ -11,7 +11,7 @@ public class TextComponent : MonoBehaviour {
 	private List<GameObject> glyphObjects = new List<GameObject>();
 	private float totalSize;
 	private float scale = 1;
-	private float scale2 = 1;
+	private float fitScale = 1;
 
 	public void setStringValue(string s) {
 		foreach (GameObject g in glyphObjects) {
@@ -58,14 +58,14 @@ public class TextComponent : MonoBehaviour {
 		return totalSize;
 	}
 
-	// Two independent factors: setScale for the score pulse, setScale2 to fit a width.
+	// Two independent factors: setScale for the score pulse, setFitScale to fit a width.
 	public void setScale(float f) {
 		scale = f;
-		transform.localScale = new Vector3(scale * scale2, scale * scale2, transform.localScale.z);
+		transform.localScale = new Vector3(scale * fitScale, scale * fitScale, transform.localScale.z);
 	}
 
-	public void setScale2(float f) {
-		scale2 = f;
-		transform.localScale = new Vector3(scale * scale2, scale * scale2, transform.localScale.z);
+	public void setFitScale(float f) {
+		fitScale = f;
+		transform.localScale = new Vector3(scale * fitScale, scale * fitScale, transform.localScale.z);
 	}
 }
