@@ -178,9 +178,8 @@ public class GameController : MonoBehaviour
 		// portrait screen about 2.96.
 		float yTolerance = 1.5f;
 		float ar = Screen.height;
-		ar /= (float)Screen.width;
-		float currentAr = ar;
-		float fraction = currentAr / yTolerance;
+		ar /= Screen.width;
+		float fraction = ar / yTolerance;
 		float cameraSize = 5.0f / 2.0f;
 		cameraSize *= fraction;
 		Camera.main.orthographicSize = cameraSize;
@@ -211,7 +210,7 @@ public class GameController : MonoBehaviour
 		hasEverSeenBonusRoom = PlayerPrefs.GetInt("has seen bonus");
 		roomLayoutsCompleted = PlayerPrefs.GetInt("room layouts completed");
 
-		Persistent p = Persistent.create();
+		Persistent.create();
 
 		for (int i = 0; i < Persistent.instance.sideTopRooms.Length; i++)
 		{
@@ -808,8 +807,6 @@ public class GameController : MonoBehaviour
 		// list must hold at least one room of that theme.
 		if (roomData == currentRoom.GetComponent<Room>().roomData || roomData.theme != theme)
 		{
-			OrderedRoomInfo test1;
-			OrderedRoomInfo test2;
 			do
 			{
 				index++;
@@ -819,15 +816,12 @@ public class GameController : MonoBehaviour
 					do
 					{
 						index = Random.Range(0, list.Count);
-						test1 = list[index];
 					}
-					while (test1.roomData.theme != theme);
+					while (list[index].roomData.theme != theme);
 					break;
 				}
-
-				test2 = list[index];
 			}
-			while (test2.roomData == currentRoom.GetComponent<Room>().roomData || test2.roomData.theme != theme);
+			while (list[index].roomData == currentRoom.GetComponent<Room>().roomData || list[index].roomData.theme != theme);
 
 			roomData = list[index].roomData;
 		}
@@ -1022,9 +1016,7 @@ public class GameController : MonoBehaviour
 				if (entry.Key == direction)
 				{
 					previousRoom = currentRoom;
-					GameObject r = entry.Value;
-					previousRoom = currentRoom;
-					currentRoom = r;
+					currentRoom = entry.Value;
 
 					Persistent.instance.currentRoomData = currentRoom.GetComponent<Room>().roomData;
 					Persistent.instance.currentRoomIsHard = currentRoom.GetComponent<Room>().hard;

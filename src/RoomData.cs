@@ -445,7 +445,7 @@ public class RoomData {
 		rc.timer = 0;
 
 		GameObject roomPrefab = GameController.instance.getTilePrefab("room");
-		GameObject newRoomGO = (GameObject)GameObject.Instantiate (roomPrefab, new Vector3 (x,y,0), Quaternion.identity);
+		GameObject newRoomGO = GameObject.Instantiate (roomPrefab, new Vector3 (x,y,0), Quaternion.identity);
 		Room newRoomRoom = newRoomGO.GetComponent<Room>();
 		newRoomRoom.roomData = this;
 
@@ -493,7 +493,7 @@ public class RoomData {
 
 					GameObject tileObj = null;
 					if(tg[x,y].variant == -1) {
-						tileObj = (GameObject)GameObject.Instantiate (tg[x,y].tileType);
+						tileObj = GameObject.Instantiate (tg[x,y].tileType);
 						SimpleAnim sa = tileObj.GetComponent<SimpleAnim>();
 						sa.setup(tg[x,y].tileName);
 					}
@@ -513,11 +513,11 @@ public class RoomData {
 							}
 						}
 						else {
-							tileObj = (GameObject)GameObject.Instantiate (tg[x,y].tileType);
+							tileObj = GameObject.Instantiate (tg[x,y].tileType);
 						}
 					}
 					else if(tg[x,y].variant != 0 || n == 2) {
-						tileObj = (GameObject)GameObject.Instantiate (tg[x,y].tileType);
+						tileObj = GameObject.Instantiate (tg[x,y].tileType);
 					}
 					else {		//bricks
 						bool flipXBricks = roomCreation.roomFlippedX;
@@ -556,7 +556,7 @@ public class RoomData {
 						tileObj.transform.parent = roomCreation.room.transform;
 					}
 
-					float finalX = (float)tg[x,y].gridX;
+					float finalX = tg[x,y].gridX;
 					if(roomCreation.roomFlippedX) {
 						// Mirrored x = 13 - x, which assumes a 14-tile-wide room. For example, x=0
 						// maps to 13.
@@ -595,7 +595,7 @@ public class RoomData {
 					else if(n==2) {
 						depth = -1;
 					}
-					tileObj.transform.localPosition = new Vector3((float)finalX*GameController.tileSize,(float)tg[x,y].gridY*GameController.tileSize,depth);
+					tileObj.transform.localPosition = new Vector3(finalX*GameController.tileSize,tg[x,y].gridY*GameController.tileSize,depth);
 
 					if(tg[x,y].pathPoints.Count > 0) {
 						EntityOnPath entityOnPath = tileObj.GetComponent<EntityOnPath>();
@@ -628,7 +628,7 @@ public class RoomData {
 								}
 							}
 
-							tileObj.transform.Rotate(new Vector3(0,0,(float)r));
+							tileObj.transform.Rotate(new Vector3(0,0,r));
 							if(flipXFinal) {
 								if(tg[x,y].variant != 0) {
 									Vector3 v3 = tileObj.transform.localScale;
@@ -646,7 +646,7 @@ public class RoomData {
 
 					CannonTile cannonTile = tileObj.GetComponent<CannonTile>();
 					if(cannonTile) {
-						cannonTile.setup(r,flipXFinal,new Vector3(finalX*GameController.tileSize,(float)tg[x,y].gridY*GameController.tileSize,0), tg[x,y].variant);
+						cannonTile.setup(r,flipXFinal,new Vector3(finalX*GameController.tileSize,tg[x,y].gridY*GameController.tileSize,0), tg[x,y].variant);
 					}
 
 					if(warpPipe) {

@@ -34,7 +34,7 @@ public class RotatingLaser : MonoBehaviour {
 	/// is 90° back along the sweep direction.
 	/// </summary>
 	public void setup(int r, bool flipped, int variant=1) {
-		rotation = (float)r;
+		rotation = r;
 		if(rotation < 0) {
 			rotation += 360;
 		}
@@ -65,20 +65,16 @@ public class RotatingLaser : MonoBehaviour {
 		// The pin snaps to the quarter the beam is in.
 		int d = ((int)rotation % 360);
 		if(d >= 0 && d < 90) {
-			Quaternion rot = Quaternion.Euler(new Vector3(0,0,0));
-			pin.transform.localRotation = rot;
+			pin.transform.localRotation = Quaternion.Euler(new Vector3(0,0,0));
 		}
 		else if(d >= 90 && d < 180) {
-			Quaternion rot = Quaternion.Euler(new Vector3(0,0,90));
-			pin.transform.localRotation = rot;
+			pin.transform.localRotation = Quaternion.Euler(new Vector3(0,0,90));
 		}
 		else if(d >= 180 && d < 270) {
-			Quaternion rot = Quaternion.Euler(new Vector3(0,0,180));
-			pin.transform.localRotation = rot;
+			pin.transform.localRotation = Quaternion.Euler(new Vector3(0,0,180));
 		}
 		else if(d >= 270 && d < 360) {
-			Quaternion rot = Quaternion.Euler(new Vector3(0,0,270));
-			pin.transform.localRotation = rot;
+			pin.transform.localRotation = Quaternion.Euler(new Vector3(0,0,270));
 		}
 	}
 
@@ -90,8 +86,7 @@ public class RotatingLaser : MonoBehaviour {
 		if(room != GameController.instance.currentRoom) {
 			return;
 		}
-		Quaternion rot = Quaternion.Euler(new Vector3(0,0,rotation+90));
-		laser.transform.localRotation = rot;
+		laser.transform.localRotation = Quaternion.Euler(new Vector3(0,0,rotation+90));
 		laser.GetComponent<Laser>().rotation = rotation+90;
 
 		setPinAngle();
@@ -99,7 +94,7 @@ public class RotatingLaser : MonoBehaviour {
 		// Picks a sprite frame from the angle inside the current quarter: 0..89 / 8 gives 0..11,
 		// clamped to 11.
 		int r = ((int)rotation % 90);
-		int i = (int)(r / 8);
+		int i = r / 8;
 
 		if(i > 11) {
 			i = 11;

@@ -29,7 +29,7 @@ namespace UnityEngine
 
 		public static T Instantiate<T>(T original) where T : Object => (T)copy(original, null, default);
 
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => copy(original, position, rotation);
+		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)copy(original, position, rotation);
 
 		// Destroys at once: the object (a GameObject with its components and children) is dead from here on.
 		public static void Destroy(Object obj)

@@ -345,7 +345,7 @@ public class JobTests {
 		Assert.Equal(new Vector3(2.125f, -5.5f, 0), Run.character.transform.position - new Vector3(0, 0, Run.character.transform.position.z));
 		Assert.InRange(Run.character.warpTimer, 1, 10);
 		Assert.Equal(new[] {"sounds/warp"}, AudioSource.played);
-		GameObject ball = (GameObject)Object.Instantiate(Run.game.getTilePrefab("spike_ball"), pipe.teleporter.transform.position, Quaternion.identity);
+		GameObject ball = Object.Instantiate(Run.game.getTilePrefab("spike_ball"), pipe.teleporter.transform.position, Quaternion.identity);
 		ball.transform.parent = Run.game.currentRoom.transform;
 		Run.frames(2);
 		Assert.True(ball.GetComponent<SpikeBall>().warpTimer > 0);
