@@ -32,7 +32,7 @@ public class EntityOnPath : MonoBehaviour {
 		// create path and flip if necessary
 		if (flippedX) {
 			for (int i=0; i<points.Count; i++) {
-				// Mirrors x across a 13-tile-wide room, so x 2 becomes 11.
+				// Mirrors x across a 14-tile-wide room, so x 2 becomes 11.
 				Vector2 t = new Vector2(13 - points[i].x, points[i].y);
 				pathPoints.Add(t);
 			}

@@ -1211,7 +1211,7 @@ public class GameController : MonoBehaviour
 
 	void createBulletPool()
 	{
-		for (int i = 0; i < 16; i++)
+		for (int i = 0; i < bullets.Length; i++)
 		{
 			GameObject prefab = instance.getTilePrefab("bullet_anim");
 			GameObject bObject = Instantiate(prefab);
@@ -1229,7 +1229,7 @@ public class GameController : MonoBehaviour
 	{
 		GameObject bulletObj = null;
 
-		for (int i = 0; i < 16; i++)
+		for (int i = 0; i < bullets.Length; i++)
 		{
 			if (bullets[i].available)
 			{
@@ -1255,7 +1255,7 @@ public class GameController : MonoBehaviour
 
 	public void destroyBullet(Bullet bullet)
 	{
-		for (int i = 0; i < 16; i++)
+		for (int i = 0; i < bullets.Length; i++)
 		{
 			if (bullets[i].bulletScript == bullet)
 			{
@@ -1268,7 +1268,7 @@ public class GameController : MonoBehaviour
 
 	public void destroyAllBullets()
 	{
-		for (int i = 0; i < 16; i++)
+		for (int i = 0; i < bullets.Length; i++)
 		{
 			destroyBullet(bullets[i].bulletScript);
 		}

@@ -528,9 +528,9 @@ public class RoomData {
 
 						if(tg[x,y].solid == true) {
 							BoxCollider2D boxCollider2D = tileObj.AddComponent<BoxCollider2D>();
-							boxCollider2D.size = new Vector2(0.25f,0.25f);
+							boxCollider2D.size = new Vector2(GameController.tileSize,GameController.tileSize);
 							// The collider is shifted toward the tile centre in its mirrored
-							// direction; 0.125 is half of 0.25.
+							// direction; 0.125 is half a tile.
 							if(flipXBricks == false) {
 								boxCollider2D.offset = new Vector2(0.125f,-0.125f);
 							}
@@ -698,7 +698,7 @@ public class RoomData {
 
 	public void translate(GameObject obj, int rotation,bool flipped) {
 		Vector2 v2 = tileOffsetForRotationAndFlip(rotation,flipped);
-		obj.transform.localPosition += new Vector3(v2.x*16/GameController.pixelsPerUnit,v2.y*16/GameController.pixelsPerUnit,0);
+		obj.transform.localPosition += new Vector3(v2.x*GameController.tileSizeInPixels/GameController.pixelsPerUnit,v2.y*GameController.tileSizeInPixels/GameController.pixelsPerUnit,0);
 	}
 
 	/// <summary>

@@ -13,7 +13,7 @@ public class Wielder : MonoBehaviour {
     private GameObject parent;
     private Room roomScript;
 
-    float speed = 1f / 64f;
+    float speed = 1f / GameController.pixelsPerUnit;
 
     void Start () {
         spriteRenderer = gameObject.GetComponent<Renderer>() as SpriteRenderer;
@@ -25,7 +25,7 @@ public class Wielder : MonoBehaviour {
 
         if (roomScript.flipped)
         {
-            transform.position += new Vector3(0.25f, 0, 0);
+            transform.position += new Vector3(GameController.tileSize, 0, 0);
         }
 
         startPos = transform.position;
