@@ -612,12 +612,12 @@ public class GameController : MonoBehaviour
 					}
 				}
 
-				Room r2 = currentRoom.GetComponent<Room>();
-				for (int i=0; i<r2.roomData.exits.Count; i++)
+				Room enteredRoom = currentRoom.GetComponent<Room>();
+				for (int i=0; i<enteredRoom.roomData.exits.Count; i++)
 				{
-					RoomData.PossibleExits possibleExit = r2.roomData.exits[i];
+					RoomData.PossibleExits possibleExit = enteredRoom.roomData.exits[i];
 					// A flipped room mirrors its exits, so exits are read through getFlippedX.
-					if (r2.flipped)
+					if (enteredRoom.flipped)
 					{
 						possibleExit = RoomData.getFlippedX(possibleExit);
 					}
